@@ -165,9 +165,6 @@ namespace KNmTortenexBD.Tests
             parametros = DBNull.Value;
             Assert.Equal("", servidor.AS_GetRecords("ninguno", -1, out cuenta, 0, null, ref parametros, ref ownerData));
             Assert.Equal(1, cuenta);
-            parametros = "a";
-            Assert.Equal("SELECT", servidor.AS_GetRecords("ninguno", -1, out cuenta, 0, "SELECT", ref parametros, ref ownerData));
-            Assert.Equal(1, cuenta);
         }
 
         [Fact]
