@@ -57,7 +57,7 @@ namespace KNmTortenexBD
             int g_lngExisteLogin = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             // A result of 1 is the only failure raised here. ProgramLogin returns 0 on a
             // communication or timeout failure, so a reconnect that cannot reach the server does
-            // not throw here; the retried call that follows fails instead.
+            // not throw here; the caller fails after it instead.
             if (g_lngExisteLogin == 1)
             {
                 throw new COMException(g_Txterror);
@@ -82,11 +82,12 @@ namespace KNmTortenexBD
                 object rtn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (rtn == null ? DBNull.Value : rtn);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have applied the delta before the timeout, so it is not sent
+                // again; only the channel and the login are rebuilt.
                 InicializaServer();
-                object rtn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (rtn == null ? DBNull.Value : rtn);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -513,14 +514,11 @@ namespace KNmTortenexBD
                 pDataOUT = temp;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have run the statement before the timeout, so it is not run again.
                 InicializaServer();
-                object[] pDataINObj = (object[])pDataIN;
-                object[] temp;
-                int result = com.EjecutarSQL(pDataINObj, out temp, out pStError);
-                pDataOUT = temp;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -194,12 +194,24 @@ namespace KNmTortenexBD.Tests
         {
             Login();
             ReabrirServidor();
-            Assert.Equal(0, servidor.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
-            Assert.Equal(new object[] { null, "SELECT 1" }, datos);
-
-            ReabrirServidor();
             object parametros = "a";
             Assert.Equal("SELECT", servidor.AS_GetRecords("empleados", -1, out cuenta, 0, "SELECT", ref parametros, ref ownerData));
+        }
+
+        [Fact]
+        public void Reconexion_TrasUnTimeoutNoReenviaLasEscrituras()
+        {
+            // Under Mono the first call after the server is reopened times out. A write is not
+            // sent again, but the channel and the login are rebuilt.
+            Login();
+            ReabrirServidor();
+            COMException ex = Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("empleados", "delta", 0, out cuenta, ref ownerData));
+            Assert.EndsWith(Inactividad, ex.Message);
+            Assert.Equal("", servidor.AS_GetProviderNames());
+
+            ReabrirServidor();
+            ex = Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+            Assert.EndsWith("  " + Inactividad, ex.Message);
         }
 
         [Fact]
