@@ -528,12 +528,14 @@ namespace KNmTortenexBD
 
         /// <summary>
         /// The two values are kept so InicializaServer can build the same kind of channel again.
-        /// Each call replaces the channel without closing the previous one.
+        /// Each call aborts the previous channel before replacing it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             // A new channel carries no login. ProgramLogin has to follow before any call that
             // needs a logged-in session.
             com = new ServiceWrapper<IKNmTortenexWCF>(valueA, valueB).Channel;
