@@ -15,7 +15,7 @@ namespace KNmTortenexBD
     [ComVisible(true)]
     public interface IKNmTortenex
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -44,7 +44,7 @@ namespace KNmTortenexBD
 
         private IKNmTortenexWCF com;
         private object g_data_in, g_data_out;
-        private string g_Txterror, g_valueA, g_valueB;
+        private string g_Txterror, g_servidor, g_servicio;
 
         /// <summary>
         /// Rebuilds the channel from the values kept by Set_Appserver and replays the last
@@ -53,7 +53,7 @@ namespace KNmTortenexBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             int g_lngExisteLogin = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             // A result of 1 is the only failure raised here. ProgramLogin returns 0 on a
             // communication or timeout failure, so a reconnect that cannot reach the server does
@@ -530,15 +530,15 @@ namespace KNmTortenexBD
         /// The two values are kept so InicializaServer can build the same kind of channel again.
         /// Each call aborts the previous channel before replacing it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_servicio = pStServicio;
             if (com != null)
                 ((IClientChannel)com).Abort();
             // A new channel carries no login. ProgramLogin has to follow before any call that
             // needs a logged-in session.
-            com = new ServiceWrapper<IKNmTortenexWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmTortenexWCF>(pStServidor, pStServicio).Channel;
         }
 
         public void Dispose()
