@@ -54,11 +54,11 @@ namespace KNmTortenexBD
         private void InicializaServer()
         {
             Set_Appserver(g_servidor, g_servicio);
-            int g_lngExisteLogin = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            int lngExisteLogin = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             // A result of 1 is the only failure raised here. ProgramLogin returns 0 on a
             // communication or timeout failure, so a reconnect that cannot reach the server does
             // not throw here; the caller fails after it instead.
-            if (g_lngExisteLogin == 1)
+            if (lngExisteLogin == 1)
             {
                 throw new COMException(g_Txterror);
             }
