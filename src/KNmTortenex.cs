@@ -108,7 +108,7 @@ namespace KNmTortenexBD
                 Params = "";
 
             object[] paramsObjects;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 paramsObjects = (object[])Params;
             else
             {
@@ -292,9 +292,8 @@ namespace KNmTortenexBD
                 // same login after a reconnect. It is stored even if the cast or the call then
                 // fails.
                 g_data_in = p_data_in;
-                object[] arr = (object[])p_data_in;
                 object[] temp;
-                int result = com.ProgramLogin(arr, out temp, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out temp, out p_txtError);
                 p_data_out = temp;
                 return result;
             }
@@ -415,9 +414,8 @@ namespace KNmTortenexBD
             {
                 // Here the cast runs inside the try block, so a value that is not an array is
                 // reported as a COMException.
-                object[] pArrProgramaObj = (object[])pArrPrograma;
                 object[] temp;
-                com.BuscarPathProgramaArreglo(pArrProgramaObj, pStParams, pStTipUsua, pStCodUsua, out temp);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out temp);
                 pDataOUT = temp;
             }
             catch (FaultException ex)
@@ -442,9 +440,7 @@ namespace KNmTortenexBD
         {
             try
             {
-                object[] pDataINObj = (object[])pDataIN;
-                int result = com.GenerarRMT(pDataINObj);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -468,8 +464,7 @@ namespace KNmTortenexBD
         {
             try
             {
-                object[] pDataINObj = (object[])pDataIN;
-                com.AsignaEmpresa(pDataINObj);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -493,9 +488,8 @@ namespace KNmTortenexBD
         {
             try
             {
-                object[] pDataINObj = (object[])pDataIN;
                 object[] temp;
-                int result = com.EjecutarSQL(pDataINObj, out temp, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out temp, out pStError);
                 pDataOUT = temp;
                 return result;
             }
@@ -506,11 +500,8 @@ namespace KNmTortenexBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                // The cast is repeated because the variable from the try block is out of scope
-                // here.
-                object[] pDataINObj = (object[])pDataIN;
                 object[] temp;
-                int result = com.EjecutarSQL(pDataINObj, out temp, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out temp, out pStError);
                 pDataOUT = temp;
                 return result;
             }
